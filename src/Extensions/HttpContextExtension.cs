@@ -1,0 +1,42 @@
+using Microsoft.AspNetCore.Http;
+
+namespace Jalvavik.Api.Core.Extensions;
+
+public static class HttpContextExtension
+{
+	/// <summary>
+	/// Returns only the host of Referer, falling back to Origin when Referer is blank; an empty
+	/// string when both are missing. A non-absolute header value makes the Uri constructor throw.
+	/// </summary>
+	public static string GetOrigin(this HttpContext httpContext)
+	{
+		var referer = httpContext.Request.Headers["Referer"].ToString();
+
+		// There are situations in which Referer header does not exist, scenario of Visual Studio REST client requests for example.
+		// in that case we can use Origin header
+		if (string.IsNullOrWhiteSpace(referer))
+			referer = httpContext.Request.Headers["Origin"].ToString();
+
+		// Normalize the referr to be just Uri.Host value.
+		if (!string.IsNullOrWhiteSpace(referer))
+		{
+			// Create URI to get just host value
+			var uri = new Uri(referer);
+			referer = uri.Host;
+		}
+
+		return referer;
+	}
+
+    /// <summary>
+    /// Store any arbitrary about request, that needs to be accessed later in the pipeline, just like response.
+    /// </summary>
+    /// <param name="httpContext"></param>
+    /// <param name="metaData"></param>
+    public static void SetContextMetaData(this HttpContext httpContext, object metaData)
+    {
+		// Later pipeline code reads this back under the same "ContextMetaData" key, and each call
+		// replaces the previous value.
+		httpContext.Items["ContextMetaData"] = metaData;
+	}
+}

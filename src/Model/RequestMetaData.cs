@@ -1,0 +1,7 @@
+namespace Jalvavik.Api.Core.Model
+{
+    public class RequestMetaData
+    {
+        public required string RequestOrigin { get; set; }
+    }
+}

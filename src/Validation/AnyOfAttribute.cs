@@ -1,0 +1,13 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Jalvavik.Api.Core.Validation
+{
+    /// <summary>
+    /// In the api specification we can define types as strings "[a,b,c]"
+    /// This attribute does declarative validation on the property depending on AllowedValues
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Parameter, AllowMultiple = false)]
+    public sealed class AnyOfAttribute(params object[] allowedValues) : BaseAnyOfAttribute(false, allowedValues)
+    {
+    }
+}
