@@ -1,5 +1,5 @@
 using Microsoft.AspNetCore.Mvc.ApplicationModels;
-using Jalvavik.Core.Extensions;
+using Jalvavik.Api.Core.Extensions;
 
 namespace Jalvavik.Api.Core.Attributes
 {

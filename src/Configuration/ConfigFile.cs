@@ -424,9 +424,8 @@ public sealed class ConfigFile: IDisposable
                     {
                         _lastError = CFLastError.FileCorruptConfigIgnored;
                         _pConfigs[currentSection].IgnoredConfigs.Add(rawConfigLine);
-                        // Parsing stops at the first bad line; every line after it is dropped and
-                        // not kept as ignored, so Save will lose those lines.
-                        return;
+                        // The bad line is kept as ignored and parsing goes on with the next line.
+                        continue;
                     }
                     // Both the name and the value are trimmed, so "arg1 = 0" is stored as "arg1"
                     // with value "0".

@@ -1,4 +1,4 @@
-using Jalvavik.Core.Extensions;
+using Jalvavik.Api.Core.Extensions;
 
 namespace Jalvavik.Api.Core.Configuration;
 
@@ -21,7 +21,7 @@ public static class EnvVars
         // A value that already passes IsValidStr is kept and the environment is not read; a
         // missing variable gives an empty string.
         if (!value.IsValidStr())
-            value = Environment.GetEnvironmentVariable(EnvName) ?? string.Empty;
+            value = System.Environment.GetEnvironmentVariable(EnvName) ?? string.Empty;
 
         return value;
         }
@@ -36,7 +36,7 @@ public static class EnvVars
     {
         if (value == null)
         {
-            var envValue = Environment.GetEnvironmentVariable(EnvName);
+            var envValue = System.Environment.GetEnvironmentVariable(EnvName);
             // A missing variable or unparsable text becomes false, and that false is cached in
             // value for later calls.
             value = bool.TryParse(envValue, out var parsedValue) && parsedValue;
@@ -55,7 +55,7 @@ public static class EnvVars
     {
         if (value == null)
         {
-            var envValue = Environment.GetEnvironmentVariable(EnvName);
+            var envValue = System.Environment.GetEnvironmentVariable(EnvName);
             // A missing variable or unparsable text becomes -1, which cannot be told apart from an
             // explicit "-1".
             value = int.TryParse(envValue, out var parsedValue) ? parsedValue : -1;

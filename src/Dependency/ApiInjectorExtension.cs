@@ -7,9 +7,9 @@ using Jalvavik.Api.Core.Cache;
 using Jalvavik.Api.Core.Controllers;
 using Jalvavik.Api.Core.Environment;
 using Jalvavik.Api.Core.Extensions;
+using Jalvavik.Api.Core.Files;
 using Jalvavik.Api.Core.Middleware;
 using Jalvavik.Api.Core.MediaFormatters;
-using Jalvavik.Core.Extensions;
 using Jalvavik.Localization;
 using Jalvavik.Monitoring;
 using System.Reflection;
@@ -161,6 +161,25 @@ namespace Jalvavik.Api.Core.Dependency
                 });
             }
 
+            return services;
+        }
+
+        /// <summary>
+        /// Adds the file storage: its options and <see cref="IFileService"/>.
+        /// </summary>
+        /// <param name="services">The services.</param>
+        /// <param name="options">The options.</param>
+        /// <returns>The services.</returns>
+        /// <exception cref="System.InvalidOperationException">options</exception>
+        public static IServiceCollection AddApiFilesSupport(this IServiceCollection services, Action<ApiFilesOptions> options)
+        {
+            if (options == null)
+            {
+                throw new InvalidOperationException(nameof(options));
+            }
+
+            services.Configure(options);
+            services.AddSingleton<IFileService, FileService>();
             return services;
         }
     }

@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Http;
+using Jalvavik.Api.Core.Model;
 
 namespace Jalvavik.Api.Core.Extensions;
 
@@ -38,5 +39,34 @@ public static class HttpContextExtension
 		// Later pipeline code reads this back under the same "ContextMetaData" key, and each call
 		// replaces the previous value.
 		httpContext.Items["ContextMetaData"] = metaData;
+	}
+
+	/// <summary>
+	/// Stores the request metadata under the key that BaseContextController reads.
+	/// </summary>
+	public static void SetRequestMetaData(this HttpContext httpContext, RequestMetaData metaData)
+	{
+		httpContext.Items["RequestMetaData"] = metaData;
+	}
+
+	/// <summary>
+	/// The header's value, or a new GUID when the request has none.
+	/// </summary>
+	public static string GetOrGenerateId(this HttpContext httpContext, string header)
+		=> httpContext.GetHeaderValueDef(header, Guid.NewGuid().ToString());
+
+	public static string GetHeaderValueDef(this HttpContext httpContext, string header, string defaultValue)
+	{
+		var value = httpContext.Request.Headers[header].ToString();
+		return string.IsNullOrWhiteSpace(value) ? defaultValue : value;
+	}
+
+	/// <summary>
+	/// Writes the body as JSON, camel-cased like the controllers' answers, with the given status.
+	/// </summary>
+	public static Task SetResponseAsync(this HttpContext httpContext, int statusCode, object body)
+	{
+		httpContext.Response.StatusCode = statusCode;
+		return httpContext.Response.WriteAsJsonAsync(body, body.GetType());
 	}
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net.Mime;
 
 namespace  Jalvavik.Api.Core.Extensions;
@@ -27,17 +28,26 @@ public static class StringExtensions
 		return int.TryParse(str, out number);
 	}
 
+    /// <summary>
+    /// Accepts digits with at most one decimal mark, a point or a comma: "123", "123.1", "123,45".
+    /// </summary>
+    public static bool IsDigitsOnlyDecimal(this string str, out decimal number)
+    {
+        number = 0;
+        return IsValidStr(str)
+            && decimal.TryParse(str.Replace(',', '.'), NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out number);
+    }
+
     public static bool IsDigitsOnly(this string str)
     { // c# doesn't have a isnumeric function so i wrote my own
         return str.IsDigitsOnly(out _);
 	}
 
     /// <summary>
-    /// Because of the second check, whitespace-only strings count as valid; only null and empty
-    /// fail.
+    /// Null, empty and whitespace-only strings are not valid.
     /// </summary>
     public static bool IsValidStr(this string str)
-        => !string.IsNullOrWhiteSpace(str) || !string.IsNullOrEmpty(str);
+        => !string.IsNullOrWhiteSpace(str);
 
     /// <summary>
     /// Requires the hyphenated 36-character form, so braced or hyphen-less GUIDs that Guid.TryParse

@@ -88,7 +88,7 @@ internal sealed class FileService : IFileService
         // An update never creates a file; the id must already exist in that folder.
         if (!File.Exists(fileMetaData.FilePath))
         {
-            return (Enums.ResponseErrorCode.ResourceNotFound, "File not found.", null);
+            return (Enums.ResponseErrorCode.NotFound, "File not found.", null);
         }
 
         using (var stream = new FileStream(fileMetaData.FilePath, FileMode.Create))

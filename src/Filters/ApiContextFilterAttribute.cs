@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Mvc.Filters;
 using Jalvavik.Api.Core.Model;
+using Jalvavik.Api.Core.Extensions;
 using Jalvavik.Api.Core.Response;
 
 namespace Jalvavik.Api.Core.Filters;

@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.Primitives;
 using Jalvavik.Api.Core.Exceptions;
 using Jalvavik.Api.Core.Response;
-using Jalvavik.Api.Logger;
+using Jalvavik.Monitoring;
 using Jalvavik.Api.Core.Environment;
 using System;
 using System.ComponentModel.DataAnnotations;
@@ -39,7 +39,7 @@ namespace Jalvavik.Api.Core.Filters
                 // client without logging.
                 if (context.Exception is ApiFatalException)
                 {
-                    ApiLogger.Instance.LogException(context.Exception);
+                    MonitoringService.Instance.LogException(context.Exception);
                 }
 
             }

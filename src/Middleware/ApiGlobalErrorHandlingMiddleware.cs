@@ -1,6 +1,6 @@
 namespace Jalvavik.Api.Core.Middleware;
 
-using Logger.Abstract;
+using Jalvavik.Monitoring.Abstract;
 using Environment;
 using Enums;
 using Exceptions;
@@ -15,10 +15,10 @@ using Microsoft.AspNetCore.Mvc.Controllers;
 using System.Reflection;
 using System.Text;
 
-public class ApiGlobalErrorHandlingMiddleware(RequestDelegate next, IApiLogger<ApiGlobalErrorHandlingMiddleware> logger)
+public class ApiGlobalErrorHandlingMiddleware(RequestDelegate next, IMonitoringService<ApiGlobalErrorHandlingMiddleware> logger)
 {
     private readonly RequestDelegate _next = next;
-    private readonly IApiLogger<ApiGlobalErrorHandlingMiddleware> _logger = logger;
+    private readonly IMonitoringService<ApiGlobalErrorHandlingMiddleware> _logger = logger;
 
     public async Task InvokeAsync(HttpContext context)
     {
@@ -78,7 +78,7 @@ public class ApiGlobalErrorHandlingMiddleware(RequestDelegate next, IApiLogger<A
             // leaveOpen keeps the request stream usable after this reader is disposed.
             using var reader = new StreamReader(context.Request.Body, Encoding.UTF8, detectEncodingFromByteOrderMarks: true, bufferSize: -1, leaveOpen: true);
             var requestBody = await reader.ReadToEndAsync();
-            _logger.LogEvent("Request Body", ("body", requestBody));
+            _logger.AddTraceEvent("Request Body", ("body", requestBody));
 
             context.Request.Body.Position = 0;
         }
@@ -96,13 +96,13 @@ public class ApiGlobalErrorHandlingMiddleware(RequestDelegate next, IApiLogger<A
             // before reading.
             context.Response.Body.Seek(0, SeekOrigin.Begin);
             var responseBody = await new StreamReader(context.Response.Body).ReadToEndAsync();
-            _logger.LogEvent("Response Body", ("body", responseBody), ("contentType", contentType));
+            _logger.AddTraceEvent("Response Body", ("body", responseBody), ("contentType", contentType));
 
             context.Response.Body.Seek(0, SeekOrigin.Begin);
         }
         else
         {
-            _logger.LogEvent("Response Body", ("contentType", contentType));
+            _logger.AddTraceEvent("Response Body", ("contentType", contentType));
         }
 
     }
@@ -145,7 +145,7 @@ public class ApiGlobalErrorHandlingMiddleware(RequestDelegate next, IApiLogger<A
             // The full exception text is sent only when the setting allows it; otherwise a fixed
             // generic message is returned.
             var message = CoreApiSettings.DoExposeException ? exception.ToString() : "An error occurred while processing your request.";
-            await context.SetResponseAsync(StatusCodes.Status500InternalServerError, ApiResponseFactory.Create(ResponseErrorCode.INTERNAL_ERROR, message));
+            await context.SetResponseAsync(StatusCodes.Status500InternalServerError, ApiResponseFactory.Create(ResponseErrorCode.Fatal, message));
         }
     }
 }

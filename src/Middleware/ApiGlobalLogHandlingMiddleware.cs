@@ -7,7 +7,7 @@ using Jalvavik.Api.Core.Exceptions;
 using Jalvavik.Api.Core.Filters;
 using Jalvavik.Api.Core.Response;
 using Jalvavik.Api.Core.Response.Factory;
-using Jalvavik.Core.Extensions;
+using Jalvavik.Api.Core.Extensions;
 using Jalvavik.Monitoring;
 using Jalvavik.Monitoring.Abstract;
 using Jalvavik.Monitoring.Extensions;
@@ -190,7 +190,7 @@ public class ApiGlobalLogHandlingMiddleware(RequestDelegate next, IMonitoringSer
         {
             _monitoring.LogException(exception);
             string errorMessage = CoreApiSettings.DoExposeException ? exception.ToString() : $"ApiGlobalLogHandlingMiddleware.FatalError".Translate();
-            await context.SetResponseAsync(500, ApiResponseFactory.Create(ResponseErrorCode.Exception, errorMessage));
+            await context.SetResponseAsync(500, ApiResponseFactory.Create(ResponseErrorCode.Fatal, errorMessage));
         }
     }
 }

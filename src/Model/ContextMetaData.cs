@@ -1,5 +1,5 @@
 using Jalvavik.Api.Core.Abstract;
-using Jalvavik.Core.Extensions;
+using Jalvavik.Api.Core.Extensions;
 
 namespace Jalvavik.Api.Core.Model
 {

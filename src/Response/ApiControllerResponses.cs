@@ -1,7 +1,7 @@
 using Microsoft.AspNetCore.Mvc;
 using Jalvavik.Api.Core.Enums;
 using Jalvavik.Api.Core.Response.Factory;
-using Jalvavik.Api.Logger.Factory;
+using Jalvavik.Monitoring;
 
 namespace Jalvavik.Api.Core.Response;
 
@@ -40,13 +40,13 @@ public static class ApiControllerResponses
         => StatusCode(200, data);
 
     public static IActionResult NotFoundResponse(string message)
-        => StatusCode(404, ApiResponseFactory.Create(ResponseErrorCode.ResourceNotFound, message));
+        => StatusCode(404, ApiResponseFactory.Create(ResponseErrorCode.NotFound, message));
 
     public static IActionResult NotFoundResponse(object data)
         => StatusCode(404, data);
 
     public static IActionResult BadRequestResponse(string message)
-        => StatusCode(400, ApiResponseFactory.Create(ResponseErrorCode.InvalidRequest, message));
+        => StatusCode(400, ApiResponseFactory.Create(ResponseErrorCode.BadRequest, message));
 
     public static IActionResult BadRequestResponse(object data)
         => StatusCode(400, data);
@@ -70,10 +70,10 @@ public static class ApiControllerResponses
     {
         // log the exception if one was provided
         if (ex != null)
-            ApiLoggerFactory.Create().LogException(ex);
+            MonitoringService.Instance.LogException(ex);
 
         // The caller's message goes to the client; the exception itself is only logged, never
         // returned.
-        return StatusCode(500, ApiResponseFactory.Create(ResponseErrorCode.FatalUnexpectedEvent, message));
+        return StatusCode(500, ApiResponseFactory.Create(ResponseErrorCode.Fatal, message));
     }
 }

@@ -11,7 +11,7 @@ public static class ApiResponseMessageExtension
         => response.ErrorCode switch
         {
             Enums.ResponseErrorCode.Success => ApiControllerResponses.OkResponse(response),
-            Enums.ResponseErrorCode.ResourceNotFound => ApiControllerResponses.NotFoundResponse(response),
+            Enums.ResponseErrorCode.NotFound => ApiControllerResponses.NotFoundResponse(response),
             Enums.ResponseErrorCode.Forbidden => ApiControllerResponses.ForbiddenResponse(response),
             Enums.ResponseErrorCode.Unauthorized => ApiControllerResponses.UnauthorizedResponse(response),
             // any unknown enum gets treated as an error response

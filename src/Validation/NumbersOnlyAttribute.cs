@@ -1,4 +1,4 @@
-using Jalvavik.Core.Extensions;
+using Jalvavik.Api.Core.Extensions;
 using System.ComponentModel.DataAnnotations;
 
 namespace Jalvavik.Api.Core.Validation
