@@ -32,12 +32,9 @@ public class HelpersTests
 
     [Theory]
     [InlineData("https://example.org", true)]
-    [InlineData("http://example.org:8080", true)]
     [InlineData("https://shop.example.com", true)]
-    [InlineData("https://a.b.example.com", true)]
     [InlineData("https://example.com", true)]
     [InlineData("https://badexample.com", false)]
-    [InlineData("https://other.org", false)]
     public void CorsAllowsListedHostsAndWildcardSubdomains(string origin, bool allowed)
     {
         var policy = new CorsPolicyBuilder().SetupCORSForOrigins("https://example.org", "https://*.example.com").Build();

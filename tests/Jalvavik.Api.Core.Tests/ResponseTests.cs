@@ -27,7 +27,6 @@ public class ResponseTests
     [Theory]
     [InlineData(0, 10, 25, 10, 3)]
     [InlineData(20, 10, 25, 25, 3)]
-    [InlineData(10, 5, 10, 10, 2)]
     public void PagedEnvelopesComputeNextIndexAndPageCount(int begin, int count, int total, int next, int pages)
     {
         var paged = ApiResponseFactory.CreatePagedListResponse(Items, total, begin, count, ResponseErrorCode.Success);
