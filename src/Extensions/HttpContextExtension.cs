@@ -53,7 +53,10 @@ public static class HttpContextExtension
 	/// The header's value, or a new GUID when the request has none.
 	/// </summary>
 	public static string GetOrGenerateId(this HttpContext httpContext, string header)
-		=> httpContext.GetHeaderValueDef(header, Guid.NewGuid().ToString());
+	{
+		var id = httpContext.GetHeaderValueDef(header, string.Empty);
+		return id.Length > 0 ? id : Guid.NewGuid().ToString();
+	}
 
 	public static string GetHeaderValueDef(this HttpContext httpContext, string header, string defaultValue)
 	{
