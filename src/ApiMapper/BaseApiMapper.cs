@@ -6,8 +6,8 @@ namespace Jalvavik.Api.Core.ApiMapper;
 public abstract class BaseApiMapper: IApiMapper
     {
     /// <summary>
-    /// Keys are plain concatenations of short type names, so different generic instantiations or
-    /// same-named types in other namespaces can collide on one key.
+    /// Keys join the full type names with a separator, so generic instantiations and same-named
+    /// types in other namespaces each get their own key.
     /// </summary>
     private readonly IDictionary<string, object> _mapperCases = new Dictionary<string, object>();
     /// <summary>
@@ -45,12 +45,12 @@ public abstract class BaseApiMapper: IApiMapper
     /// <inheritdoc/>
     public void RemoveCase<TRequest, TResponse, TEntity>(IApiMapperCase<TRequest, TResponse, TEntity> mapperCase)
         {
-        // Removes by type key only; the passed instance is not compared, and a partial entry
-        // shared with another full case is removed as well, leaving that case unreachable for
-        // one-sided mapping.
+        // Removes by type key only; the passed instance is not compared. A partial entry is removed
+        // only when it holds the removed case, so another case sharing that pair keeps it.
+        _mapperCases.TryGetValue(GetFullCaseId<TRequest, TResponse, TEntity>(), out var registeredCase);
         _mapperCases.Remove(GetFullCaseId<TRequest, TResponse, TEntity>());
-        _mapperResponsePartCases.Remove(GetResponsePartId<TResponse, TEntity>());
-        _mapperRequestPartCases.Remove(GetRequestPartId<TRequest, TEntity>());
+        _mapperResponsePartCases.Remove(new KeyValuePair<string, object>(GetResponsePartId<TResponse, TEntity>(), registeredCase));
+        _mapperRequestPartCases.Remove(new KeyValuePair<string, object>(GetRequestPartId<TRequest, TEntity>(), registeredCase));
         }
 
     /// <inheritdoc/>
@@ -125,12 +125,11 @@ public abstract class BaseApiMapper: IApiMapper
 
 
     /// <summary>
-    /// Example: request A, response B, entity C gives the key "ABC". Request "AB" with response "C"
-    /// would produce the same key.
+    /// Example: request A, response B, entity C gives the key "A|B|C", with each full type name.
     /// </summary>
-    private string GetFullCaseId<TRequest, TResponse, TEntity>() => typeof(TRequest).Name + typeof(TResponse).Name + typeof(TEntity).Name;
+    private string GetFullCaseId<TRequest, TResponse, TEntity>() => $"{typeof(TRequest).FullName}|{typeof(TResponse).FullName}|{typeof(TEntity).FullName}";
 
-    private string GetResponsePartId<TResponse, TEntity>() => typeof(TResponse).Name + typeof(TEntity).Name;
+    private string GetResponsePartId<TResponse, TEntity>() => $"{typeof(TResponse).FullName}|{typeof(TEntity).FullName}";
 
-    private string GetRequestPartId<TRequest, TEntity>() => typeof(TRequest).Name + typeof(TEntity).Name;
+    private string GetRequestPartId<TRequest, TEntity>() => $"{typeof(TRequest).FullName}|{typeof(TEntity).FullName}";
     }

@@ -20,26 +20,31 @@ namespace Jalvavik.Api.Core.CORS
         {
             return (requestOrigin) =>
             {
-                // Throws UriFormatException if the request origin is not an absolute URI.
-                var tempRequestOriginPath = new Uri(requestOrigin);
+                // An origin that is not an absolute URI, such as "null", is refused.
+                if (!Uri.TryCreate(requestOrigin, UriKind.Absolute, out var tempRequestOriginPath))
+                    return false;
 
                 // Wildcard *.host.name
                 var isMatch = Array.Exists(allowedOrigins, (allowedOrigin) =>
                 {
                     if (allowedOrigin.Contains("*."))
                     {
-                        var host = allowedOrigin.Split("*.")[1];
+                        var parts = allowedOrigin.Split("*.");
+                        var host = parts[1];
+                        // A scheme written before the wildcard must match as well.
+                        var isSameScheme = parts[0].Length == 0 || parts[0] == tempRequestOriginPath.Scheme + Uri.SchemeDelimiter;
                         // Matches the bare host and any subdomain depth, so a.example.com and
                         // a.b.example.com pass but badexample.com does not.
-                        return tempRequestOriginPath.Host == host
-                            || tempRequestOriginPath.Host.EndsWith("." + host, StringComparison.Ordinal);
+                        return isSameScheme && (tempRequestOriginPath.Host == host
+                            || tempRequestOriginPath.Host.EndsWith("." + host, StringComparison.Ordinal));
                     }
                     else
                     {
                         var tempCfgAllowedOriginPath = new Uri(allowedOrigin);
-                        // Only hosts are compared, so a different scheme or port on the same host
-                        // is still accepted.
-                        return tempCfgAllowedOriginPath.Host == tempRequestOriginPath.Host;
+                        // Scheme, host and port must all match, as together they make the origin.
+                        return tempCfgAllowedOriginPath.Scheme == tempRequestOriginPath.Scheme
+                            && tempCfgAllowedOriginPath.Host == tempRequestOriginPath.Host
+                            && tempCfgAllowedOriginPath.Port == tempRequestOriginPath.Port;
                     }
                 });
 

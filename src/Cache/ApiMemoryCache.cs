@@ -199,12 +199,12 @@ namespace Jalvavik.Api.Core.Cache
         }
         
         /// <summary>
-        /// Scans run at most once every DataExpirationSeconds and only if that value is positive;
-        /// with the default of -1 nothing ever expires, even entries given their own ExpireAfter.
+        /// Scans run at most once every DataExpirationSeconds; with 0 or less, the default -1
+        /// included, they run at every operation and only entries given their own ExpireAfter expire.
         /// </summary>
         private void CheckDataValidity()
         {
-            if (_options.DataExpirationSeconds > 0)
+            if (!_cache.IsEmpty)
             {
                 var diff = DateTime.Now - _lastScanPass;
                 // With DataExpirationSeconds 60, an entry that expires after 10 seconds can
@@ -230,7 +230,7 @@ namespace Jalvavik.Api.Core.Cache
                                 _cache.Remove(element.Key, out var _);
                             }
                         }
-                        else if (age > _options.DataExpirationSeconds)
+                        else if (_options.DataExpirationSeconds > 0 && age > _options.DataExpirationSeconds)
                         {
                             //Too old
                             _cache.Remove(element.Key, out var _);

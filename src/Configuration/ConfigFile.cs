@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using UtfUnknown;
 
@@ -190,6 +191,7 @@ public sealed class ConfigFile: IDisposable
     private readonly CFAccessMode _accessMode;
     private readonly IDictionary<string, ConfigSectionData> _pConfigs;
     private CFLastError _lastError;
+    private CFLastError _openError;
     private bool _isFileOpened;
     
     /// <summary>
@@ -365,7 +367,8 @@ public sealed class ConfigFile: IDisposable
 
         // StrictParserRulesOnSave is still at its default of false here, because property
         // initializers run after the constructor; so non-strict rules decide whether the file
-        // counts as opened.
+        // counts as opened, and Save checks the strict rules again against _openError.
+        _openError = _lastError;
         _isFileOpened = _lastError == CFLastError.ErrorOk || IsIgnoreStrictParserRules();
     }
 
@@ -403,10 +406,10 @@ public sealed class ConfigFile: IDisposable
                 if (aLine.StartsWith("[", StringComparison.Ordinal)
                     && aLine.EndsWith("]", StringComparison.Ordinal))
                 {
-                    // A repeated "[Global]" header or the current section's own header leaves the
-                    // section unchanged. A later "[Global]" after another section does not switch
-                    // back, so lines after it still go to the previous section.
-                    if (aLine != globalSection && aLine != currentSection)
+                    // A "[Global]" header switches back to Global, wherever it stands.
+                    if (aLine == globalSection)
+                        currentSection = GlobalSectionName;
+                    else if (aLine != currentSection)
                     // Make sure we don't erase last info
                     {
                         // Strips the brackets: "[Data]" becomes "Data". TryAdd keeps configs from
@@ -417,9 +420,9 @@ public sealed class ConfigFile: IDisposable
                 }
                 else // Parse this config as a regular config
                 {
-                    // This splits the untrimmed line, so a value that contains the separator (for
-                    // example "a=b=c") gives three parts and is treated as corrupt.
-                    var configData = rawConfigLine.Split(ConfigSeparator);
+                    // This splits the untrimmed line at the first separator only, so a value that
+                    // contains the separator (for example "a=b=c") keeps it: "a" with value "b=c".
+                    var configData = rawConfigLine.Split(ConfigSeparator, 2);
                     if (configData.Length != 2)
                     {
                         _lastError = CFLastError.FileCorruptConfigIgnored;
@@ -454,21 +457,20 @@ public sealed class ConfigFile: IDisposable
     /// <exception cref="FileNotOpenedException">The file isn't opened</exception>
     public void AddConfig(string configName, int configValue, string section = GlobalSectionName)
     {
-        // The interpolation uses the current culture, so the decimal and double overloads may
-        // write a comma as the decimal mark.
-        AddConfig(configName, $"{configValue}", section);
+        // Numbers are written with the invariant culture, as GetConfigDef reads them back with it.
+        AddConfig(configName, configValue.ToString(CultureInfo.InvariantCulture), section);
     }
 
     /// <inheritdoc cref="AddConfig(string, int, string)" />
     public void AddConfig(string configName, decimal configValue, string section = GlobalSectionName)
     {
-        AddConfig(configName, $"{configValue}", section);
+        AddConfig(configName, configValue.ToString(CultureInfo.InvariantCulture), section);
     }
 
     /// <inheritdoc cref="AddConfig(string, int, string)" />
     public void AddConfig(string configName, double configValue, string section = GlobalSectionName)
     {
-        AddConfig(configName, $"{configValue}", section);
+        AddConfig(configName, configValue.ToString(CultureInfo.InvariantCulture), section);
     }
 
     /// <inheritdoc cref="AddConfig(string, int, string)" />
@@ -508,16 +510,15 @@ public sealed class ConfigFile: IDisposable
 
                 // If we are reading and writing, we will update the config's value
                 case CFAccessMode.ReadWriteOp:
-                    // Only CRLF pairs are removed; a lone '\n' or '\r' still passes through and
-                    // would split the saved line.
-                    _pConfigs[section].Configs[configName] = configValue.Replace("\r\n", "");
+                    // Every line break is removed, so the value stays on one saved line.
+                    _pConfigs[section].Configs[configName] = configValue.ReplaceLineEndings("");
                     break;
 
                 // If we are only writing, then we can't ignore
                 case CFAccessMode.WriteOp:
                     // WriteOp never overwrites an existing key; it reports ConfigExist instead,
                     // while ReadWriteOp replaces the value.
-                    bool success = _pConfigs[section].Configs.TryAdd(configName, configValue.Replace("\r\n", ""));
+                    bool success = _pConfigs[section].Configs.TryAdd(configName, configValue.ReplaceLineEndings(""));
                     if (!success)
                     {
                         _lastError = CFLastError.ConfigExist;
@@ -554,7 +555,7 @@ public sealed class ConfigFile: IDisposable
             {
                 // A null entry is treated as empty, so it fails the two-part check and reports
                 // BadConfigStructure.
-                var configData = (configs[i] ?? string.Empty).Split(ConfigSeparator);
+                var configData = (configs[i] ?? string.Empty).Split(ConfigSeparator, 2);
                 if (configData.Length != 2
                     || string.IsNullOrWhiteSpace(configData[0])
                     || string.IsNullOrWhiteSpace(configData[1])
@@ -719,9 +720,8 @@ public sealed class ConfigFile: IDisposable
                 {
                     return (T)Enum.Parse(typeof(T), result);
                 }
-                // Convert.ChangeType uses the current culture, so "19.0" may fail to parse under a
-                // comma-decimal culture and the default is returned.
-                return (T)Convert.ChangeType(result, typeof(T));
+                // The invariant culture reads "19.0" the same under every current culture.
+                return (T)Convert.ChangeType(result, typeof(T), CultureInfo.InvariantCulture);
             }
 
             // if there is an error return default value
@@ -767,7 +767,7 @@ public sealed class ConfigFile: IDisposable
     /// <exception cref="FileNotOpenedException">The file isn't opened</exception>
     public void Save()
     {
-        if (!_isFileOpened)
+        if (!_isFileOpened || (StrictParserRulesOnSave && _openError != CFLastError.ErrorOk))
         {
           throw GenerateFileNotOpenedException();
         }
@@ -792,8 +792,8 @@ public sealed class ConfigFile: IDisposable
                     {
                         foreach (string configNameUnit in _pConfigs[section].Configs.Keys)
                         {
-                            // Values are written raw with no escaping, so a value containing the
-                            // separator will not parse back as the same entry.
+                            // Values are written raw with no escaping; the parser splits at the first
+                            // separator, so a value containing it parses back as the same entry.
                             outputOfLines.Add($"{configNameUnit}{(SurroundSeparatorWithSpaces ? $" {ConfigSeparator} " : ConfigSeparator)}{_pConfigs[section].Configs[configNameUnit]}");
                         }
                         
@@ -830,9 +830,9 @@ public sealed class ConfigFile: IDisposable
     /// </summary>
     public void Dispose()
       {
-        // Save throws when the file never opened in a writable mode, so disposing such an instance
-        // throws unless SaveOnDispose is false.
-        if (SaveOnDispose)
+        // Saves only while the file is still opened, so disposing after Save, or after a file
+        // that never opened, does not throw.
+        if (SaveOnDispose && _isFileOpened)
           Save();
       }
     }

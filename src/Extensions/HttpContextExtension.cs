@@ -7,7 +7,7 @@ public static class HttpContextExtension
 {
 	/// <summary>
 	/// Returns only the host of Referer, falling back to Origin when Referer is blank; an empty
-	/// string when both are missing. A non-absolute header value makes the Uri constructor throw.
+	/// string when both are missing or the value is not an absolute URI, such as "null".
 	/// </summary>
 	public static string GetOrigin(this HttpContext httpContext)
 	{
@@ -22,8 +22,7 @@ public static class HttpContextExtension
 		if (!string.IsNullOrWhiteSpace(referer))
 		{
 			// Create URI to get just host value
-			var uri = new Uri(referer);
-			referer = uri.Host;
+			referer = Uri.TryCreate(referer, UriKind.Absolute, out var uri) ? uri.Host : string.Empty;
 		}
 
 		return referer;

@@ -117,8 +117,9 @@ internal sealed class FileService : IFileService
 
         if (File.Exists(path))
         {
-            // The caller owns the returned stream and must dispose it.
-            return new FileStream(path, FileMode.Open);
+            // The caller owns the returned stream and must dispose it. It is opened read-only and
+            // shared for reading, so the same file can be served to several callers at once.
+            return new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
         }
 
         return null;

@@ -16,15 +16,16 @@ namespace Jalvavik.Api.Core.Json
                 var enumMemberAttribute = type.GetMember(enumValue.ToString())[0].GetCustomAttributes(typeof(System.Runtime.Serialization.EnumMemberAttribute), false)
                     .Cast<System.Runtime.Serialization.EnumMemberAttribute>()
                     .FirstOrDefault();
-                _stringToEnum.Add(enumValue.ToString(), enumValue);
+                // TryAdd: aliased values repeat a name, and a member string may equal its own name.
+                _stringToEnum.TryAdd(enumValue.ToString(), enumValue);
                 if (enumMemberAttribute?.Value != null) //Enum has a attribute, take the string
                 {
-                    _enumToString.Add(enumValue, enumMemberAttribute.Value);
-                    _stringToEnum.Add(enumMemberAttribute.Value, enumValue);
+                    _enumToString.TryAdd(enumValue, enumMemberAttribute.Value);
+                    _stringToEnum.TryAdd(enumMemberAttribute.Value, enumValue);
                 }
                 else //Enum does not have attribute, take the enum name string
                 {
-                    _enumToString.Add(enumValue, enumValue.ToString());
+                    _enumToString.TryAdd(enumValue, enumValue.ToString());
                 }
             }
         }
@@ -37,7 +38,8 @@ namespace Jalvavik.Api.Core.Json
 
         public override void Write(Utf8JsonWriter writer, TEnum value, JsonSerializerOptions options)
         {
-            writer.WriteStringValue(_enumToString[value]);
+            // An undefined value, such as combined flags, is written as its own ToString().
+            writer.WriteStringValue(_enumToString.TryGetValue(value, out var str) ? str : value.ToString());
         }
     }
 }

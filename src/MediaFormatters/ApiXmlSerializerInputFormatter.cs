@@ -21,7 +21,7 @@ public class ApiXmlSerializerInputFormatter : TextInputFormatter
     public override async Task<InputFormatterResult> ReadRequestBodyAsync(InputFormatterContext context, Encoding selectedEncoding)
     {
         var request = context.HttpContext.Request;
-        using var sr = new StreamReader(request.Body);
+        using var sr = new StreamReader(request.Body, selectedEncoding);
         var requestBody = await sr.ReadToEndAsync();
         try
         {

@@ -25,7 +25,7 @@ public class ApiXmlSerializerOutputFormatter : TextOutputFormatter
         var type = context.Object.GetType();
         var serializer = new YAXSerializer(type);
         var content = serializer.Serialize(context.Object);
-        return context.HttpContext.Response.WriteAsync(content);
+        return context.HttpContext.Response.WriteAsync(content, selectedEncoding);
 
     }
 }

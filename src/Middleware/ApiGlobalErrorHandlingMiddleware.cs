@@ -41,6 +41,7 @@ public class ApiGlobalErrorHandlingMiddleware(RequestDelegate next, IMonitoringS
             // real response stream; skipping this sends the client an empty body.
             responseBodyStream.Seek(0, SeekOrigin.Begin);
             await responseBodyStream.CopyToAsync(originalResponseBodyStream);
+            context.Response.Body = originalResponseBodyStream;
         }
         else
         {

@@ -61,6 +61,7 @@ public class ApiGlobalLogHandlingMiddleware(RequestDelegate next, IMonitoringSer
 
                 responseBodyStream.Seek(0, SeekOrigin.Begin);
                 await responseBodyStream.CopyToAsync(originalResponseBodyStream);
+                context.Response.Body = originalResponseBodyStream;
             }
             else
             {

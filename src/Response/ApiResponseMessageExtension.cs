@@ -14,7 +14,8 @@ public static class ApiResponseMessageExtension
             Enums.ResponseErrorCode.NotFound => ApiControllerResponses.NotFoundResponse(response),
             Enums.ResponseErrorCode.Forbidden => ApiControllerResponses.ForbiddenResponse(response),
             Enums.ResponseErrorCode.Unauthorized => ApiControllerResponses.UnauthorizedResponse(response),
+            Enums.ResponseErrorCode.BadRequest => ApiControllerResponses.BadRequestResponse(response),
             // any unknown enum gets treated as an error response
-            _ => ApiControllerResponses.UnauthorizedResponse(response)
+            _ => ApiControllerResponses.Response(500, response)
         };
 }

@@ -27,7 +27,7 @@ namespace Jalvavik.Api.Core.Validation
                 }
 
                 var propertyValue = propertyInfo.GetValue(validationContext.ObjectInstance, null);
-                if (propertyValue != null)
+                if (propertyValue is not (null or ""))
                 {
                     return ValidationResult.Success;
                 }

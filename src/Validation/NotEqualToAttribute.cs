@@ -15,11 +15,14 @@ namespace Jalvavik.Api.Core.Validation
         {
             if (value == null) return null;
 
-            var otherPropertyValue = validationContext.ObjectType.GetProperty(_otherField)?.GetValue(validationContext.ObjectInstance, null);
-            if (otherPropertyValue == null)
+            var otherProperty = validationContext.ObjectType.GetProperty(_otherField);
+            if (otherProperty == null)
             {
                 throw new InvalidOperationException($"Could not retrieve value for field: {_otherField}");
             }
+
+            // A null other value differs from this non-null value, so the pair is valid.
+            var otherPropertyValue = otherProperty.GetValue(validationContext.ObjectInstance, null);
 
             if (value.Equals(otherPropertyValue))
             {

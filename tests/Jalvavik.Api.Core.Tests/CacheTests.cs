@@ -59,5 +59,10 @@ public class CacheTests
 
         Assert.False(cache.TryGetValue("short", out _));
         Assert.True(cache.TryGetValue("long", out _));
+
+        var unscanned = MemoryCacheFactory.Create<string, EchoItem>(new MemoryCacheOptions());
+        unscanned.AddOrUpdate("short", new EchoItem(), TimeSpan.Zero);
+        Thread.Sleep(20);
+        Assert.False(unscanned.TryGetValue("short", out _));
     }
 }

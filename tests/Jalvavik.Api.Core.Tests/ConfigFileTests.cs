@@ -1,3 +1,4 @@
+using System.Globalization;
 using Jalvavik.Api.Core.Configuration;
 
 namespace Jalvavik.Api.Core.Tests;
@@ -17,22 +18,25 @@ public sealed class ConfigFileTests : IDisposable
     [Fact]
     public void ReadsSectionsValuesAndTypedValues()
     {
-        var config = Open(CFAccessMode.ReadOp, "# comment", "name = top", "[Begin]", "arg1 = 7", "flag=true", "mode = WriteOp", "[Data]", "arg3 = Hello, World!");
+        var config = Open(CFAccessMode.ReadOp, "# comment", "name = top", "[Begin]", "arg1 = 7", "flag=true", "mode = WriteOp", "[Data]", "arg3 = Hello, World!", "url = https://example.org/?a=b");
 
         Assert.Equal(CFLastError.ErrorOk, config.LastError);
         Assert.Equal("top", config["name"]);
         Assert.Equal("Hello, World!", config["arg3", "Data"]);
+        Assert.Equal("https://example.org/?a=b", config["url", "Data"]);
         Assert.Equal(7, config.GetConfigDef("arg1", "Begin", -1));
         Assert.True(config.GetConfigDef("flag", "Begin", false));
         Assert.Equal(CFAccessMode.WriteOp, config.GetConfigDef("mode", "Begin", CFAccessMode.ReadOp));
         Assert.Equal(-1, config.GetConfigDef("arg3", "Data", -1));
         Assert.Equal(-1, config.GetConfigDef("absent", "Begin", -1));
         Assert.Equal("Data", config.GetConfigThatContains("World").Section);
-        Assert.Equal(5, config.ToArray().Length);
+        Assert.Equal(6, config.ToArray().Length);
 
         Assert.Equal(string.Empty, config["absent", "Begin"]);
         Assert.Equal(CFLastError.ConfigNotFound, config.LastError);
-        Assert.Equal(CFLastError.FileNotFound, new ConfigFile(_path + ".missing").LastError);
+        var missing = new ConfigFile(_path + ".missing");
+        Assert.Equal(CFLastError.FileNotFound, missing.LastError);
+        missing.Dispose();
     }
 
     [Fact]
@@ -60,11 +64,33 @@ public sealed class ConfigFileTests : IDisposable
         Assert.Equal(CFLastError.SectionNotFound, readWrite.LastError);
         readWrite.Save();
         Assert.Throws<FileNotOpenedException>(readWrite.Save);
+        readWrite.SaveOnDispose = true;
+        readWrite.Dispose();
 
         var reread = new ConfigFile(_path);
         Assert.Equal(("10", "20", "4", "5"), (reread["a"], reread["b", "S"], reread["d", "T"], reread["e", "T"]));
         Assert.False(reread.ContainsConfig("c", "S"));
         Assert.False(reread.ContainsConfig("new"));
+    }
+
+    [Fact]
+    public void NumbersReadAndWriteTheSameUnderAnyCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var config = Open(CFAccessMode.ReadWriteOp, "arg2 = 19.5");
+            Assert.Equal(19.5, config.GetConfigDef("arg2", ConfigFile.GlobalSectionName, 0d));
+
+            config.AddConfig("ratio", 1.5);
+            config.Save();
+            Assert.Equal(1.5, new ConfigFile(_path).GetConfigDef("ratio", ConfigFile.GlobalSectionName, 0d));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -35,6 +35,9 @@ public class HelpersTests
     [InlineData("https://shop.example.com", true)]
     [InlineData("https://example.com", true)]
     [InlineData("https://badexample.com", false)]
+    [InlineData("http://example.org", false)]
+    [InlineData("https://example.org:8443", false)]
+    [InlineData("http://shop.example.com", false)]
     public void CorsAllowsListedHostsAndWildcardSubdomains(string origin, bool allowed)
     {
         var policy = new CorsPolicyBuilder().SetupCORSForOrigins("https://example.org", "https://*.example.com").Build();

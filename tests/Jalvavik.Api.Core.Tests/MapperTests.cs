@@ -33,6 +33,26 @@ public class MapperTests
         Assert.Equal([new("C")], mapper.MapRequestsToEntities<PersonRequest, Person>([new PersonRequest("C")]));
     }
 
+    public record Box<T>(T Value);
+
+    private sealed class BoxCase<T> : IApiMapperCase<Box<T>, Box<T>, Person>
+    {
+        public Person MapRequestToEntity(Box<T> request, object tag) => new($"{request.Value}");
+
+        public Box<T> MapEntityToResponse(Person entity, object tag) => new(default(T)!);
+    }
+
+    [Fact]
+    public void CasesOfOneGenericTypeKeepTheirOwnKeys()
+    {
+        var mapper = new Mapper();
+        mapper.AddCase(new BoxCase<int>());
+        mapper.AddCase(new BoxCase<string>());
+
+        Assert.Equal(new Person("7"), mapper.MapRequestToEntity<Box<int>, Person>(new Box<int>(7)));
+        Assert.IsType<BoxCase<string>>(mapper.GetCase<Box<string>, Box<string>, Person>());
+    }
+
     [Fact]
     public void MissingOrRepeatedCaseThrows()
     {

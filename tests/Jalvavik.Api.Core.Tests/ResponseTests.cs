@@ -42,7 +42,8 @@ public class ResponseTests
     [InlineData(ResponseErrorCode.NotFound, 404)]
     [InlineData(ResponseErrorCode.Forbidden, 403)]
     [InlineData(ResponseErrorCode.Unauthorized, 401)]
-    [InlineData(ResponseErrorCode.BadRequest, 401)]
+    [InlineData(ResponseErrorCode.BadRequest, 400)]
+    [InlineData(ResponseErrorCode.Fatal, 500)]
     public void AsActionResultTakesTheStatusFromTheCode(ResponseErrorCode code, int status)
     {
         var envelope = ApiResponseFactory.Create(code, "text");

@@ -13,6 +13,7 @@ public class TypesTests
 
     public enum Shade
     {
+        [EnumMember(Value = "Dark")]
         Dark,
         [EnumMember(Value = "light-grey")]
         LightGrey,
@@ -47,6 +48,7 @@ public class TypesTests
         Assert.Equal(new Paint("red".AsTyped<Color>(), Shade.LightGrey), JsonSerializer.Deserialize<Paint>(json, options));
         Assert.Equal(Shade.LightGrey, JsonSerializer.Deserialize<Shade>("\"LightGrey\"", options));
         Assert.Equal(Shade.Dark, JsonSerializer.Deserialize<Shade>("\"unknown\"", options));
+        Assert.Equal("\"5\"", JsonSerializer.Serialize((Shade)5, options));
         Assert.Null(JsonSerializer.Deserialize<Paint>("""{"Color":null,"Shade":"Dark"}""", options)!.Color);
     }
 }

@@ -59,6 +59,7 @@ public class ValidationTests
     [InlineData("a", "b", true)]
     [InlineData("a", "a", false)]
     [InlineData(null, "a", true)]
+    [InlineData("a", null, true)]
     public void NotEqualToComparesTheOtherProperty(string? from, string? to, bool valid)
     {
         var transfer = new Transfer { From = from, To = to };

@@ -146,6 +146,7 @@ public class WebJobsTests
     [Theory]
     [InlineData("Referer", "https://app.example.org/page", null, "app.example.org|none")]
     [InlineData("Origin", "https://web.example.org", "token-1", "web.example.org|token-1|True")]
+    [InlineData("Origin", "null", null, "|none")]
     public async Task ControllerReadsRequestOriginAndTheHostsContextMetaData(string header, string url, string? token, string expected)
     {
         await using var app = await TestApi.StartAsync(services => services.RegisterController<ContextController>(), app =>
