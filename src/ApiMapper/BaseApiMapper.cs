@@ -47,8 +47,9 @@ public abstract class BaseApiMapper: IApiMapper
         {
         // Removes by type key only; the passed instance is not compared. A partial entry is removed
         // only when it holds the removed case, so another case sharing that pair keeps it.
-        _mapperCases.TryGetValue(GetFullCaseId<TRequest, TResponse, TEntity>(), out var registeredCase);
-        _mapperCases.Remove(GetFullCaseId<TRequest, TResponse, TEntity>());
+        var fullCaseId = GetFullCaseId<TRequest, TResponse, TEntity>();
+        _mapperCases.TryGetValue(fullCaseId, out var registeredCase);
+        _mapperCases.Remove(fullCaseId);
         _mapperResponsePartCases.Remove(new KeyValuePair<string, object>(GetResponsePartId<TResponse, TEntity>(), registeredCase));
         _mapperRequestPartCases.Remove(new KeyValuePair<string, object>(GetRequestPartId<TRequest, TEntity>(), registeredCase));
         }
