@@ -22,12 +22,8 @@ namespace Jalvavik.Api.Core.Filters
 
             // Any BaseApiException subtype keeps its own status code, error codes and message in
             // the response.
-            if (typeof(BaseApiException).IsAssignableFrom(context.Exception.GetType()))
+            if (context.Exception is BaseApiException apiException)
             {
-
-                var apiException = (BaseApiException)context.Exception;
-
-
                 context.Result = ApiControllerResponses.Response(apiException.StatusCode, new ApiResponseMessageResult()
                 {
                     ErrorCodeInt = apiException.ErrorCode,

@@ -129,9 +129,8 @@ public class ApiGlobalErrorHandlingMiddleware(RequestDelegate next, IMonitoringS
 
         // Known API exceptions carry their own status and error codes; any other exception becomes
         // a 500 reply.
-        if (typeof(BaseApiException).IsAssignableFrom(exception.GetType()))
+        if (exception is BaseApiException apiException)
         {
-            var apiException = (BaseApiException)exception;
             var apiResponseResult = new ApiResponseMessageResult()
             {
                 ErrorCodeInt = apiException.ErrorCode,

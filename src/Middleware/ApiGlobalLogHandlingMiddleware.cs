@@ -81,8 +81,8 @@ public class ApiGlobalLogHandlingMiddleware(RequestDelegate next, IMonitoringSer
         actionDescriptor = endpoint.Metadata.GetMetadata<ControllerActionDescriptor>();
         if (actionDescriptor is null) return false;
 
-        return ((ControllerActionDescriptor)actionDescriptor).ControllerTypeInfo.GetCustomAttributes(typeof(LogRequestInputOutputFilterAttribute), true).Any()
-            || ((ControllerActionDescriptor)actionDescriptor).MethodInfo.GetCustomAttributes(typeof(LogRequestInputOutputFilterAttribute), true).Any();
+        return actionDescriptor.ControllerTypeInfo.GetCustomAttributes(typeof(LogRequestInputOutputFilterAttribute), true).Any()
+            || actionDescriptor.MethodInfo.GetCustomAttributes(typeof(LogRequestInputOutputFilterAttribute), true).Any();
     }
 
     private async Task LogResquestInputAsync(HttpContext context, ControllerActionDescriptor actionDescriptor)
@@ -96,15 +96,14 @@ public class ApiGlobalLogHandlingMiddleware(RequestDelegate next, IMonitoringSer
             _monitoring.AddTraceEvent("Request Body", ("body", body));
             if (CoreApiSettings.AddLogRequestInputOutputAsLogs)
             {
-                var fattributes = body.GetObjectLogAttributes();
+                var bodyAttributes = body.GetObjectLogAttributes();
                 List<(string, object)> attributes = [
                         ("req.path", context.Request.Path),
                         ("req.action", actionDescriptor.ActionName),
                         ("req.body", body),
                     ];
-                attributes.AddRange(fattributes.Select(pair => ("req.body." + pair.Key, pair.Value)));
-                var attr = attributes.ToArray();
-                _monitoring.LogInformation(attr, "Request {ActionName} started with Body", actionDescriptor.ActionName);
+                attributes.AddRange(bodyAttributes.Select(pair => ("req.body." + pair.Key, pair.Value)));
+                _monitoring.LogInformation(attributes.ToArray(), "Request {ActionName} started with Body", actionDescriptor.ActionName);
             }
             context.Request.Body.Seek(0, SeekOrigin.Begin);
         }
@@ -114,7 +113,7 @@ public class ApiGlobalLogHandlingMiddleware(RequestDelegate next, IMonitoringSer
     {
 
         MonitoringLogLevel apiLogLevel = MonitoringLogLevel.Error;
-        if (context.Response.StatusCode <= 226 && context.Response.StatusCode >= 200)
+        if (context.Response.StatusCode <= StatusCodes.Status226IMUsed && context.Response.StatusCode >= StatusCodes.Status200OK)
         {
             apiLogLevel = MonitoringLogLevel.Information;
         }
@@ -131,7 +130,7 @@ public class ApiGlobalLogHandlingMiddleware(RequestDelegate next, IMonitoringSer
 
                 if (CoreApiSettings.AddLogRequestInputOutputAsLogs)
                 {
-                    var fattributes = responseBody.GetObjectLogAttributes();
+                    var bodyAttributes = responseBody.GetObjectLogAttributes();
                     List<(string, object)> attributes = [
                         ("req.path", context.Request.Path),
                         ("req.action", actionDescriptor.ActionName),
@@ -139,9 +138,8 @@ public class ApiGlobalLogHandlingMiddleware(RequestDelegate next, IMonitoringSer
                         ("res.statusCode", context.Response.StatusCode),
                         ("res.body", responseBody),
                     ];
-                    attributes.AddRange(fattributes.Select(pair => ("res.body." + pair.Key, pair.Value)));
-                    var attr = attributes.ToArray();
-                    _monitoring.Log(apiLogLevel, attr, "Request {ActionName} ended with Body", actionDescriptor.ActionName);
+                    attributes.AddRange(bodyAttributes.Select(pair => ("res.body." + pair.Key, pair.Value)));
+                    _monitoring.Log(apiLogLevel, attributes.ToArray(), "Request {ActionName} ended with Body", actionDescriptor.ActionName);
                 }
                 context.Response.Body.Seek(0, SeekOrigin.Begin);
             }
@@ -177,9 +175,8 @@ public class ApiGlobalLogHandlingMiddleware(RequestDelegate next, IMonitoringSer
 
     private async Task HandleExceptionAsync(HttpContext context, Exception exception)
     {
-        if (typeof(BaseApiException).IsAssignableFrom(exception.GetType()))
+        if (exception is BaseApiException apiException)
         {
-            var apiException = (BaseApiException)exception;
             await context.SetResponseAsync(apiException.StatusCode, new ApiResponseMessageResult
             {
                 ErrorCodeInt = apiException.ErrorCode,
@@ -190,8 +187,8 @@ public class ApiGlobalLogHandlingMiddleware(RequestDelegate next, IMonitoringSer
         else
         {
             _monitoring.LogException(exception);
-            string errorMessage = CoreApiSettings.DoExposeException ? exception.ToString() : $"ApiGlobalLogHandlingMiddleware.FatalError".Translate();
-            await context.SetResponseAsync(500, ApiResponseFactory.Create(ResponseErrorCode.Fatal, errorMessage));
+            string errorMessage = CoreApiSettings.DoExposeException ? exception.ToString() : "ApiGlobalLogHandlingMiddleware.FatalError".Translate();
+            await context.SetResponseAsync(StatusCodes.Status500InternalServerError, ApiResponseFactory.Create(ResponseErrorCode.Fatal, errorMessage));
         }
     }
 }
