@@ -21,7 +21,7 @@ namespace Jalvavik.Api.Core.CORS
             return (requestOrigin) =>
             {
                 // An origin that is not an absolute URI, such as "null", is refused.
-                if (!Uri.TryCreate(requestOrigin, UriKind.Absolute, out var tempRequestOriginPath))
+                if (!Uri.TryCreate(requestOrigin, UriKind.Absolute, out var requestOriginUri))
                     return false;
 
                 // Wildcard *.host.name
@@ -32,19 +32,19 @@ namespace Jalvavik.Api.Core.CORS
                         var parts = allowedOrigin.Split("*.");
                         var host = parts[1];
                         // A scheme written before the wildcard must match as well.
-                        var isSameScheme = parts[0].Length == 0 || parts[0] == tempRequestOriginPath.Scheme + Uri.SchemeDelimiter;
+                        var isSameScheme = parts[0].Length == 0 || parts[0] == requestOriginUri.Scheme + Uri.SchemeDelimiter;
                         // Matches the bare host and any subdomain depth, so a.example.com and
                         // a.b.example.com pass but badexample.com does not.
-                        return isSameScheme && (tempRequestOriginPath.Host == host
-                            || tempRequestOriginPath.Host.EndsWith("." + host, StringComparison.Ordinal));
+                        return isSameScheme && (requestOriginUri.Host == host
+                            || requestOriginUri.Host.EndsWith("." + host, StringComparison.Ordinal));
                     }
                     else
                     {
-                        var tempCfgAllowedOriginPath = new Uri(allowedOrigin);
+                        var allowedOriginUri = new Uri(allowedOrigin);
                         // Scheme, host and port must all match, as together they make the origin.
-                        return tempCfgAllowedOriginPath.Scheme == tempRequestOriginPath.Scheme
-                            && tempCfgAllowedOriginPath.Host == tempRequestOriginPath.Host
-                            && tempCfgAllowedOriginPath.Port == tempRequestOriginPath.Port;
+                        return allowedOriginUri.Scheme == requestOriginUri.Scheme
+                            && allowedOriginUri.Host == requestOriginUri.Host
+                            && allowedOriginUri.Port == requestOriginUri.Port;
                     }
                 });
 

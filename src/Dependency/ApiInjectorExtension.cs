@@ -85,11 +85,11 @@ namespace Jalvavik.Api.Core.Dependency
                     x.InputFormatters.Add(new ApiXmlSerializerInputFormatter());
                     x.OutputFormatters.Add(new ApiXmlSerializerOutputFormatter());
                 }
-            }).ConfigureApiBehaviorOptions(@as =>
+            }).ConfigureApiBehaviorOptions(behaviorOptions =>
             {
                 // Disables the automatic 400 from ApiController so that
                 // ValidateModelFilterAttribute produces the error body instead.
-                @as.SuppressModelStateInvalidFilter = true; //Turn off the automatic model state 
+                behaviorOptions.SuppressModelStateInvalidFilter = true; //Turn off the automatic model state 
             })
             .ConfigureApplicationPartManager(manager =>
             {

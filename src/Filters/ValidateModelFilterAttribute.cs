@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
+using Jalvavik.Api.Core.Enums;
 using Jalvavik.Api.Core.Response;
 using System.Linq;
 
@@ -29,16 +30,16 @@ namespace Jalvavik.Api.Core.Filters
             {
                 // Flattens every error message from every field into one list, so field names are
                 // not carried into the response.
-                var dictionaryValues = context.ModelState.Values
+                var errorMessages = context.ModelState.Values
                     .SelectMany(v => v.Errors)
                     .Select(e => e.ErrorMessage)
                     .ToList();
                 var errorResponse = new ApiValidationResponseResult
                 {
-                    ErrorCodeInt = 5,
+                    ErrorCodeInt = (int)ResponseErrorCode.BadRequest,
                     ErrorCodeStr = "BadRequest",
                     Message = "Wrong args!",
-                    Errors = dictionaryValues,
+                    Errors = errorMessages,
                 };
 
                 // Setting Result short-circuits the pipeline, so the action never runs on invalid
